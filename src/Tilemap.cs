@@ -125,6 +125,10 @@ namespace BatGame
             // 16 px give 160/64 = 2.5, rounded up to 3.
             chunkRows = Mathf.CeilToInt( ( height * tileset.tileSize ) / ( float )MAX_CHUNK_SIZE );
 
+            // surplus chunks take their renderers with them
+            for ( int i = chunkCols * chunkRows; i < chunks.Length; ++i )
+                if ( chunks[ i ].renderer != null ) Destroy( chunks[ i ].renderer.gameObject );
+
             // make the chunk collection a fixed size
             Array.Resize( ref chunks, chunkCols * chunkRows );
 
@@ -183,11 +187,10 @@ namespace BatGame
             // beside them.
             if ( Application.isPlaying )
             {
-                // Destroy(entity) removes just the Entity component, so the GameObject itself
-                // stays.
+                // The whole GameObject goes, so no old object stays on screen with its collider.
                 var ents = GetComponentsInChildren<Entity>();
                 foreach ( var entity in ents )
-                    Destroy( entity );
+                    Destroy( entity.gameObject );
 
                 entities.Clear();
             }
@@ -240,8 +243,8 @@ namespace BatGame
         /// we actually have the need to, not each and every time update is called -- that's just wasteful!
         /// 
         /// Basically we iterate over every chunk in the Tilemap collection and see if a SpriteRenderer
-        /// has been attached to it. If not then we create a new SpriteRenderer and position it, then
-        /// (re)create the chunk's sprite from its buffer.
+        /// has been attached to it. If not then we create a new SpriteRenderer; either way we position it,
+        /// then (re)create the chunk's sprite from its buffer.
         /// </summary>
         public void RenderSprites()
         {
@@ -258,15 +261,16 @@ namespace BatGame
                     // then the sprite would appear super tiny, which we don't want
                     var container = new GameObject( "Chunk" + chunk.index );
                     container.transform.SetParent( this.gameObject.transform );
-                    // Chunks are placed by tile-count offsets from the bottom left, which match
-                    // world units.
-                    container.transform.localPosition = chunk.offset;
                     chunk.renderer = container.AddComponent<SpriteRenderer>();
                     // Loaded from a Resources folder on every new chunk; it has to be named
                     // LitSprite.
                     chunk.renderer.material = Resources.Load<Material>( "LitSprite" );
 					chunk.renderer.sortingLayerName = "Tilemap";
                 }
+
+                // Every chunk, reused ones too, is placed by its tile-count offset from the bottom
+                // left, which matches world units.
+                chunk.renderer.transform.localPosition = chunk.offset;
 
                 // create (or update) the sprite (makes for better editor rendering)
                 chunk.sprite = Sprite.Create(

@@ -86,9 +86,6 @@ namespace BatGame
         /// </summary>
         public Color[] GetTile(int tileId)
         {
-            // Logs once for every tile painted, which floods the console when a whole map is
-            // built.
-            Debug.Log(tileId);
             // figure out the rectangle chunk this ID represents
             var sourceRect = GetRect(tileId);
 
