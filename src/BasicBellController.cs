@@ -104,21 +104,22 @@ namespace BatGame
 				// distance 3 and speed 3 it lasts 2 seconds.
 				waveParams.maxLifetime = currDist * 2 / waveSpeed;
 
+				// Vector2.Angle gives only 0 to 180 degrees, so the angle is taken as negative when the
+				// normal points down, or a hit from below would act as one from above.
+				float normalAngle = Vector2.Angle(new Vector2(-1, 0), coll.normal) * (coll.normal.y < 0 ? -1 : 1);
 				if (TheType == BellType.Straight)
 				{
-					// Vector2.Angle gives only 0 to 180 degrees, so a normal reflected across the
-					// horizontal axis gives the same angle.
-					waveParams.angle = Vector2.Angle(new Vector2(-1, 0), coll.normal) + 90;
+					waveParams.angle = normalAngle + 90;
 
 				}
 				else if (TheType == BellType.RightAngleClockWise)
 				{
-					waveParams.angle = Vector2.Angle(new Vector2(-1, 0), coll.normal);
+					waveParams.angle = normalAngle;
 
 				}
 				else if (TheType == BellType.RightAngleCounterClockWise)
 				{
-					waveParams.angle = Vector2.Angle(new Vector2(-1, 0), coll.normal) + 180;
+					waveParams.angle = normalAngle + 180;
 
 				}
 

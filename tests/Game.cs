@@ -1,3 +1,4 @@
+using System;
 using BatGame;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -22,5 +23,20 @@ static class Game
         for (int frame = 0; frame < Mathf.CeilToInt(seconds / 0.02f - 0.001f); frame++) Engine.Frame(0.02f);
     }
 
+    /// <summary>Runs frames until done, for at most the given seconds, and asserts it got done.</summary>
+    public static void RunUntil(Func<bool> done, float seconds = 5)
+    {
+        for (int frame = 0; frame < seconds / 0.02f && !done(); frame++) Engine.Frame(0.02f);
+        Assert.True(done());
+    }
+
     public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
+
+    /// <summary>A wave from the scene's WaveManager, as the scripts make them.</summary>
+    public static Wave Wave(Vector3 origin, float angle, float width = 30, float lifetime = 1, bool ignoreCollisionEvents = false) =>
+        WaveManager.wmanager.GenerateWave(origin, new Wave.WaveParams
+        {
+            angle = angle, width = width, speed = 3, maxLifetime = lifetime, power = 3, radius = 0.5f,
+            ignoreCollisionEvents = ignoreCollisionEvents
+        });
 }

@@ -66,24 +66,35 @@ public class LevelTests
         Assert.Equal(3, RuntimeManager.started.Count(e => e == "event:/Ambience/TitleMenu"));
     }
 
-    [Fact]
-    public void BuildPaintsTilesIntoTheirChunksAndTheGridGetsAPathPerExposedTile()
+    /// <summary>A Tilemap built from the given tiles with the scenes' tileset, and a grid made from it.</summary>
+    static (Tilemap, PolygonCollider2D) Built(int width, int height, params int[] tiles)
     {
         Scenes.Setup();
         var map = new GameObject("Tilemap").AddComponent<Tilemap>();
         map.tileset = Scenes.MakeTileset();
-        map.data = Scenes.MakeLevel("Block", 6, 5);
-        map.data.tiles = new[]
-        {
+        map.data = ScriptableObject.CreateInstance<LevelData>();
+        map.data.width = width;
+        map.data.height = height;
+        map.data.tiles = tiles;
+        map.data.entities = new LevelEntity[0];
+        map.chunks = new Tilemap.Chunk[0];
+        map.entities = new List<Entity>();
+        map.Build();
+        var grid = new GameObject("Grid").AddComponent<CollisionGrid>();
+        grid.coll = grid.GetComponent<PolygonCollider2D>();
+        grid.GenerateFromTilemap(map);
+        return (map, grid.coll);
+    }
+
+    [Fact]
+    public void BuildPaintsTilesIntoTheirChunksAndTheGridGetsAPathPerExposedTile()
+    {
+        var (map, coll) = Built(6, 5,
             0, 0, 0, 0, 0, -1,
             0, 0, 0, 0, 0, -1,
             0, 0, 0, 0, 0, -1,
             1, -1, 2, 3, 4, 5,
-            -1, -1, -1, -1, -1, -1
-        };
-        map.chunks = new Tilemap.Chunk[0];
-        map.entities = new List<Entity>();
-        map.Build();
+            -1, -1, -1, -1, -1, -1);
 
         // 16 px tiles, 4 to a chunk: 96 x 80 px make 2 x 2 chunks, the last column 32 px wide.
         Assert.Equal(4, map.chunks.Length);
@@ -94,11 +105,19 @@ public class LevelTests
         Assert.All(map.chunks[0].buffer.GetPixels(0, 0, 64, 16), c => Assert.Equal(Color.clear, c));
         Assert.Same(map.chunks[3].buffer, map.chunks[3].renderer.sprite.texture);
 
-        var grid = new GameObject("Grid").AddComponent<CollisionGrid>();
-        grid.coll = grid.GetComponent<PolygonCollider2D>();
-        grid.GenerateFromTilemap(map);
         // Eight solid tiles are interior; the None tile gets no path.
-        Assert.Equal(11, grid.coll.pathCount);
-        Assert.Equal(new[] { new Vector2(4, 4), new Vector2(5, 4), new Vector2(5, 5), new Vector2(4, 5) }, grid.coll.GetPath(0));
+        Assert.Equal(11, coll.pathCount);
+        Assert.Equal(new[] { new Vector2(4, 4), new Vector2(5, 4), new Vector2(5, 5), new Vector2(4, 5) }, coll.GetPath(0));
+    }
+
+    [Fact]
+    public void EachSlopeKeepsThreeCornersOfItsTile()
+    {
+        var (_, coll) = Built(5, 1, 1, 2, 3, 4, -1);
+        Assert.Equal(4, coll.pathCount);
+        Assert.Equal(new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1) }, coll.GetPath(0));
+        Assert.Equal(new[] { new Vector2(1, 0), new Vector2(2, 0), new Vector2(1, 1) }, coll.GetPath(1));
+        Assert.Equal(new[] { new Vector2(3, 1), new Vector2(3, 0), new Vector2(2, 1) }, coll.GetPath(2));
+        Assert.Equal(new[] { new Vector2(4, 1), new Vector2(3, 0), new Vector2(3, 1) }, coll.GetPath(3));
     }
 }
