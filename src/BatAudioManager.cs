@@ -23,9 +23,8 @@ namespace BatGame
 		void Start()
 		{
 			flap_emitter = GetComponent<StudioEventEmitter>();
-			// GetComponentInParent also searches this object first, so if it carries an emitter,
-			// chirp and flap share it.
-			chirp_emitter = GetComponentInParent<StudioEventEmitter>();
+			// Searched from the parent up, since this object's own emitter is the flap's.
+			chirp_emitter = transform.parent.GetComponentInParent<StudioEventEmitter>();
 
 
 			// This event is built but never added to a clip, so it has no effect; the flap call

@@ -68,9 +68,8 @@ namespace BatGame
 			charOne.sprite = charOneSprite;
 			charTwo.sprite = charTwoSprite;
 			Vector3 flip = charTwo.transform.localScale;
-			// Mirrors and doubles the width; each call flips again, so repeated dialogues
-			// alternate facing.
-			flip.x *= -2;
+			// Mirrored once: x negative, its size kept, however many dialogues run.
+			flip.x = -Mathf.Abs(flip.x);
 			charTwo.transform.localScale = flip;
 		}
 

@@ -12,8 +12,7 @@ namespace BatGame
 public class PauseMenu : MonoBehaviour
 {
 	/// <summary>
-	/// Hidden at start; while the menu is shown, time keeps running, because only the panel's
-	/// active state changes.
+	/// Hidden at start; while the menu is shown, time stands still.
 	/// </summary>
 	public GameObject pauseMenu;
 	public Button quit;
@@ -62,11 +61,13 @@ public class PauseMenu : MonoBehaviour
 		{
 			isPaused = true;
 			pauseMenu.SetActive( true );
+			Time.timeScale = 0;
 		}
 		else
 		{
 			isPaused = false;
 			pauseMenu.SetActive( false );
+			Time.timeScale = 1;
 
 		}
 	}
@@ -86,6 +87,7 @@ public class PauseMenu : MonoBehaviour
 	{
 		isPaused = false;
 		pauseMenu.SetActive( false );
+		Time.timeScale = 1;
 
 	}
 }
