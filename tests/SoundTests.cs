@@ -10,6 +10,18 @@ public class SoundTests
 {
     static List<Wave> Waves => WaveManager.wmanager.activeWaves;
 
+    /// <summary>Every wave sent from the origin in the next frames.</summary>
+    static HashSet<Wave> WavesFrom(Vector3 origin, int frames)
+    {
+        var sent = new HashSet<Wave>();
+        for (int frame = 0; frame < frames; frame++)
+        {
+            Engine.Frame(0.02f);
+            sent.UnionWith(Waves.Where(w => w.origin == origin));
+        }
+        return sent;
+    }
+
     [Fact]
     public void AClickPlaysAChirpAndSendsFourWavesTowardTheMouseUnlessCoolingDown()
     {
@@ -126,12 +138,7 @@ public class SoundTests
         Assert.Equal(1f, music.parameters["ToLvl1"]);
         Assert.True(amplifier.GetComponent<StudioEventEmitter>().IsPlaying());
 
-        var sent = new HashSet<Wave>();
-        for (int frame = 0; frame < 45; frame++)
-        {
-            Engine.Frame(0.02f);
-            sent.UnionWith(Waves.Where(w => w.origin == amplifier.transform.position));
-        }
+        var sent = WavesFrom(amplifier.transform.position, 45);
         Assert.Equal(2, sent.Count);
         Assert.All(sent, w => Assert.True(w.waveParams.ignoreCollisionEvents && w.waveParams.angle == 180));
         Assert.Equal(1, AmplifierController.numHit);
@@ -198,12 +205,7 @@ public class SoundTests
     {
         Game.Load("_Scenes/Sandbox");
         var wavehouse = Game.Find<WavehouseController>("Wavehouse");
-        var rings = new HashSet<Wave>();
-        for (int frame = 0; frame < 105; frame++)
-        {
-            Engine.Frame(0.02f);
-            rings.UnionWith(Waves.Where(w => w.origin == wavehouse.transform.position));
-        }
+        var rings = WavesFrom(wavehouse.transform.position, 105);
         Assert.Equal(2, rings.Count);
         Assert.All(rings, w => Assert.Equal(360, w.particles.Length));
         wavehouse.waveHouseOn = false;

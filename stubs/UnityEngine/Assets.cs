@@ -28,13 +28,11 @@ namespace UnityEngine
 
     public enum FilterMode
     {
-        Point,
-        Bilinear
+        Point
     }
 
     public enum TextureWrapMode
     {
-        Repeat,
         Clamp
     }
 
@@ -80,11 +78,8 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture };
     }
 
     public class Renderer : Component

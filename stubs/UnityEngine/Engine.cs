@@ -142,7 +142,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Space,
         Escape,
         R,
@@ -196,8 +195,7 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     /// <summary>Loads at the end of the frame; each scene keeps the build index of its first load.</summary>
