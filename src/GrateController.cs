@@ -20,10 +20,9 @@ namespace BatGame
 			for (int i = 0; i < grateLength; i++)
 			{
 				GameObject temp = Instantiate(grateTile);
-				temp.transform.SetParent(transform);
-				// Tiles are placed 2 units apart starting at world x 0, not relative to the
-				// parent.
-				temp.transform.position = new Vector2(2 * i, temp.transform.position.y);
+				temp.transform.SetParent(transform, false);
+				// Tiles are placed 2 units apart starting at the grate, where its collider is.
+				temp.transform.localPosition = new Vector2(2 * i, temp.transform.localPosition.y);
 			}
 
 			// Collider width matches the tiles, 2 per tile; height 2.25 and the offset formula are

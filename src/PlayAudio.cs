@@ -10,8 +10,7 @@ public class PlayAudio : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		
-		// The FMOD event instance is created and started here and is never stopped or released by
-		// this class.
+		// The FMOD event instance is created and started here, and stopped and released in OnDestroy.
 		title_event = RuntimeManager.CreateInstance (title_music);
 		title_event.start ();
 	}
@@ -19,5 +18,10 @@ public class PlayAudio : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		
+	}
+
+	void OnDestroy () {
+		title_event.stop (STOP_MODE.ALLOWFADEOUT);
+		title_event.release ();
 	}
 }

@@ -29,7 +29,8 @@ namespace BatGame
         }
         private void OnTriggerEnter2D(Collider2D other)
         {
-            if (other.gameObject.tag == "SwarmBat")
+            // A full pool takes no more bats: one too many stays a stray.
+            if (other.gameObject.tag == "SwarmBat" && currentPoint < swarmPoints.Length)
             {
                 // The player is frozen for one second, which matches the one-second DOMove
                 // bringing the bat into its slot.
@@ -42,8 +43,7 @@ namespace BatGame
                 other.gameObject.layer = 12;
                 other.gameObject.transform.DOMove(new Vector3(swarmPoints[currentPoint].transform.position.x, swarmPoints[currentPoint].transform.position.y, swarmPoints[currentPoint].transform.position.z), 1);
                 
-                // Each join uses a new slot; the index has no wrap, so more joins than swarmPoints
-                // overrun the array.
+                // Each join uses a new slot.
                 currentPoint++;
 
                 Vector3 scaler = other.gameObject.transform.localScale;

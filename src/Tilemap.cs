@@ -144,7 +144,7 @@ namespace BatGame
                 for ( int col = 0; col < chunkCols; ++col )
                 {
                     // Existing chunks are reused so they keep their renderers, but each gets a new
-                    // texture.
+                    // texture, and the old one goes.
                     var chunk = chunks[ index ];
                     if ( chunk == null ) chunk = new Chunk();
 
@@ -158,6 +158,7 @@ namespace BatGame
                     int min_width  = Mathf.Max( Mathf.Min( remainingWidth,  MAX_CHUNK_SIZE ), tileset.tileSize );
                     int min_height = Mathf.Max( Mathf.Min( remainingHeight, MAX_CHUNK_SIZE ), tileset.tileSize );
 
+                    if ( chunk.buffer != null ) DestroyImmediate( chunk.buffer );
                     chunk.buffer = new Texture2D( min_width, min_height, TextureFormat.ARGB32, false );
                     chunk.buffer.filterMode = textureFiltering;
                     chunk.buffer.wrapMode = TextureWrapMode.Clamp;
@@ -183,14 +184,20 @@ namespace BatGame
 
         public void TeardownEntities()
         {
-            // Only runs in play mode; in the editor, old entities stay and AddEntities adds more
-            // beside them.
+            // Destroy is for play mode; in the editor the old entities go at once.
             if ( Application.isPlaying )
             {
                 // The whole GameObject goes, so no old object stays on screen with its collider.
                 var ents = GetComponentsInChildren<Entity>();
                 foreach ( var entity in ents )
                     Destroy( entity.gameObject );
+
+                entities.Clear();
+            }
+            else
+            {
+                foreach ( var entity in GetComponentsInChildren<Entity>() )
+                    DestroyImmediate( entity.gameObject );
 
                 entities.Clear();
             }
@@ -272,7 +279,8 @@ namespace BatGame
                 // left, which matches world units.
                 chunk.renderer.transform.localPosition = chunk.offset;
 
-                // create (or update) the sprite (makes for better editor rendering)
+                // create (or update) the sprite (makes for better editor rendering); the old one goes
+                if ( chunk.sprite != null ) DestroyImmediate( chunk.sprite );
                 chunk.sprite = Sprite.Create(
                    chunk.buffer,
                    new Rect( 0, 0, chunk.buffer.width, chunk.buffer.height ),

@@ -27,8 +27,8 @@ public class TxtHandler : MonoBehaviour
 	{
 		if (textFile != null)
 		{
-			// Splitting on '\n' leaves '\r' at line ends for files with CRLF line breaks.
-			dialogueLines = (textFile.text.Split('\n'));
+			// CRLF line breaks are made plain '\n' first, so no line keeps a '\r'.
+			dialogueLines = (textFile.text.Replace("\r\n", "\n").Split('\n'));
 		}
 	}
 

@@ -1,5 +1,7 @@
 using UnityEngine;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -29,18 +31,28 @@ namespace BatGame
         {
             // FMOD stuff
             title_event = RuntimeManager.CreateInstance(title_music);
-            // The title music instance is started here and never stopped in this class.
+            // The title music instance is started here, and stopped and released in OnDestroy.
             title_event.start();
 
 
-            // This assignment overwrites any inspector value set for level_one_path.
-            level_one_path = "_Scenes/Sandbox";
+            // Only when no level path is set in the inspector.
+            if (string.IsNullOrEmpty(level_one_path)) level_one_path = "_Scenes/Sandbox";
+        }
+
+        void OnDestroy()
+        {
+            title_event.stop(STOP_MODE.ALLOWFADEOUT);
+            title_event.release();
         }
 
         public void QuitGame()
         {
-            // This only ends play mode in the editor.
+            // Ends play mode in the editor, and the game in a built player.
+#if UNITY_EDITOR
             EditorApplication.isPlaying = false; 
+#else
+            Application.Quit();
+#endif
         }
 
         public void StartGame()

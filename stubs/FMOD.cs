@@ -1,5 +1,5 @@
 // Stand-in for FMOD's Unity integration (FMOD, FMOD.Studio, FMODUnity): a sound device that plays nothing
-// and records which events started and which parameters were set, so that a test can read them.
+// and records which events started or stopped and which parameters were set, so that a test can read them.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,6 +14,11 @@ namespace FMOD
 
 namespace FMOD.Studio
 {
+    public enum STOP_MODE
+    {
+        ALLOWFADEOUT
+    }
+
     public struct EventInstance
     {
         internal string path;
@@ -23,6 +28,14 @@ namespace FMOD.Studio
             FMODUnity.RuntimeManager.started.Add(path);
             return RESULT.OK;
         }
+
+        public RESULT stop(STOP_MODE mode)
+        {
+            FMODUnity.RuntimeManager.stopped.Add(path);
+            return RESULT.OK;
+        }
+
+        public RESULT release() => RESULT.OK;
     }
 }
 
@@ -34,6 +47,8 @@ namespace FMODUnity
     {
         /// <summary>The path of every event started, in order.</summary>
         public static readonly List<string> started = new List<string>();
+        /// <summary>The path of every event instance stopped, in order.</summary>
+        public static readonly List<string> stopped = new List<string>();
 
         public static FMOD.Studio.EventInstance CreateInstance(string path) => new FMOD.Studio.EventInstance { path = path };
     }

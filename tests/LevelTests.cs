@@ -5,6 +5,7 @@ using FMODUnity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEditor;
 using Xunit;
 
 public class LevelTests
@@ -43,6 +44,17 @@ public class LevelTests
     }
 
     [Fact]
+    public void BuiltAgainFromTheEditorALevelKeepsOneSetOfEntities()
+    {
+        Game.Load("_Scenes/Sandbox");
+        var map = Game.Find<Tilemap>("Tilemap");
+        EditorApplication.isPlaying = false;
+        map.Build();
+        Assert.Equal(3, map.GetComponentsInChildren<Entity>().Length);
+        Assert.Equal(3, map.entities.Count);
+    }
+
+    [Fact]
     public void TitleStartsItsMusicReloadsStartsTheGameAndQuits()
     {
         Game.Load("_Scenes/Main_Menu");
@@ -54,16 +66,22 @@ public class LevelTests
         Assert.True(title == null);
         Assert.Equal("Main_Menu", SceneManager.GetActiveScene().name);
         Assert.Equal(2, RuntimeManager.started.Count);
+        // The title music left behind stops, so reloads don't stack it.
+        Assert.Equal(new[] { "event:/Ambience/TitleMenu" }, RuntimeManager.stopped);
         Game.Find<UI_Manager>("UI_Manager").QuitGame();
         Assert.False(Application.isPlaying);
 
         Game.Find<Button>("StartButton").onClick.Invoke();
         Game.Run(0.04f);
         Assert.Equal("Sandbox", SceneManager.GetActiveScene().name);
+        Assert.Equal(2, RuntimeManager.stopped.Count);
 
         SceneManager.LoadScene("_Scenes/Credits");
         Game.Run(0.04f);
         Assert.Equal(3, RuntimeManager.started.Count(e => e == "event:/Ambience/TitleMenu"));
+        SceneManager.LoadScene("_Scenes/Main_Menu");
+        Game.Run(0.02f);
+        Assert.Equal(3, RuntimeManager.stopped.Count);
     }
 
     /// <summary>A Tilemap built from the given tiles with the scenes' tileset, and a grid made from it.</summary>

@@ -36,6 +36,7 @@ public class PlayerTests
         var bat = Game.Find<PlayerController>("Bat");
         var pool = GameObject.Find("SwarmPool");
         var stray = GameObject.Find("SwarmBat");
+        var extras = new[] { UnityEngine.Object.Instantiate(stray), UnityEngine.Object.Instantiate(stray) };
         Engine.SetAxis("Horizontal", -1);
         Game.Run(0.1f);
         Engine.SetAxis("Horizontal", 0);
@@ -58,6 +59,14 @@ public class PlayerTests
         Assert.True(stray.transform.parent.position == stray.transform.position);
         Game.Run(0.5f);
         Assert.True(stray.transform.parent.position == stray.transform.position);
+
+        // Two slots: the third bat stays a stray and the bat is not held for it.
+        pool.SendMessage("OnTriggerEnter2D", extras[0].GetComponent<Collider2D>());
+        Assert.Equal("SwarmPoint1", extras[0].transform.parent.name);
+        Game.Run(1.04f);
+        pool.SendMessage("OnTriggerEnter2D", extras[1].GetComponent<Collider2D>());
+        Assert.Equal("SwarmBat", extras[1].tag);
+        Assert.False(bat.isLocked);
     }
 
     [Fact]

@@ -247,7 +247,8 @@ public class SoundTests
         var glass = GameObject.Find("GlassGrate");
         var steel = GameObject.Find("SteelGrate");
         var tiles = glass.transform.Cast<Transform>().ToList();
-        Assert.Equal(new[] { 0f, 2f, 4f }, tiles.Select(t => t.position.x));
+        // Laid from the grate at (9, 2), where its collider is.
+        Assert.Equal(new[] { new Vector3(9, 2), new Vector3(11, 2), new Vector3(13, 2) }, tiles.Select(t => t.position));
         Assert.Equal(new Vector2(6, 2.25f), glass.GetComponent<BoxCollider2D>().size);
         Assert.Equal(new Vector2(0, 0), glass.GetComponent<BoxCollider2D>().offset);
         Assert.Equal(2, steel.transform.childCount);

@@ -92,6 +92,7 @@ namespace UnityEngine
             Application.isPlaying = true;
             SceneManager.Reset();
             FMODUnity.RuntimeManager.started.Clear();
+            FMODUnity.RuntimeManager.stopped.Clear();
         }
 
         static List<MonoBehaviour> Scripts() =>
@@ -120,6 +121,8 @@ namespace UnityEngine
         internal static void DestroyNow(Object target)
         {
             if (target.destroyed) return;
+            var scripts = target is GameObject g ? g.components.OfType<MonoBehaviour>() : new[] { target as MonoBehaviour };
+            foreach (var script in scripts.Where(s => !(s is null) && s.awoken).ToList()) Call(script, "OnDestroy", null);
             target.destroyed = true;
             if (target is GameObject go)
             {

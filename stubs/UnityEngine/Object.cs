@@ -30,6 +30,7 @@ namespace UnityEngine
 
         /// <summary>Destroys at the end of the frame, or t seconds later.</summary>
         public static void Destroy(Object obj, float t = 0) => Engine.doomed.Add((obj, Time.time + t));
+        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         /// <summary>Keeps the object's root through scene loads.</summary>
         public static void DontDestroyOnLoad(Object target)
