@@ -10,7 +10,7 @@ namespace BatGame
     public class LevelRouter : ScriptableObject
     {
         /// <summary>
-        /// Nothing shown reads this list; LevelManager moves between levels by scene path instead.
+        /// Entry builds these in order; LevelManager moves between scenes by path instead.
         /// </summary>
         public List<LevelData> levels;
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Unity calls OnTriggerEnter only in this parameterless form when it takes a Collider, so this one
+/// Unity calls OnTriggerEnter only in the form that takes a Collider, so this parameterless one
 /// never runs.
 /// </summary>
 public class PlayerCollider : MonoBehaviour {

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace BatGame
 {
     /// <summary>
-    /// The numeric values are likely kept in saved tile data, so they should stay fixed.
+    /// The numeric values are kept in saved tile data, so they should stay fixed.
     /// </summary>
     public enum TileCollisionType
     {

@@ -74,7 +74,7 @@ namespace BatGame
         Dictionary<int, Color[]> pixelCache = new Dictionary<int, Color[]>();
 
         /// <summary>
-        /// Nothing shown calls this, so the field initialiser above is what creates the cache.
+        /// Nothing calls this, so the field initialiser above is what creates the cache.
         /// </summary>
         void Initialize()
         {

@@ -81,7 +81,7 @@ namespace BatGame
             if (resimCounter > 0)
             {
                 // The decay cost applies once per step that had any hits, whatever their number.
-                // It reads decay, which the shown emitters leave at 0.
+                // It reads decay, which no emitter sets, so it stays 0.
                 lifespan -= parentWave.waveParams.decay;
             }
 
