@@ -99,7 +99,7 @@ namespace BatGame
 				Wave.WaveParams waveParams = new Wave.WaveParams();
 
 				waveParams.speed = waveSpeed;
-				float currDist = Vector2.Distance((Vector2)player.transform.position, (Vector2)transform.position);
+				float currDist = Vector2.Distance(player.transform.position, transform.position);
 				// Lifetime covers twice the bell-to-player distance at wave speed. For example, at
 				// distance 3 and speed 3 it lasts 2 seconds.
 				waveParams.maxLifetime = currDist * 2 / waveSpeed;

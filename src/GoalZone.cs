@@ -27,7 +27,7 @@ namespace BatGame
 		{
 			Color save = Gizmos.color;
 			Gizmos.color = Color.red;
-			Gizmos.DrawWireCube(transform.position + (Vector3)coll.offset, (Vector3)coll.size);
+			Gizmos.DrawWireCube(transform.position + (Vector3)coll.offset, coll.size);
 			Gizmos.color = save;
 		}
 	}
