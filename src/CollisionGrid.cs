@@ -170,8 +170,7 @@ namespace BatGame
             coll.pathCount = points.Count;
             for (int i = 0; i < points.Count; i++)
             {
-                Vector2[] subPath = points[i];
-                coll.SetPath(i, subPath);
+                coll.SetPath(i, points[i]);
             }
         }
     }

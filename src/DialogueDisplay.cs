@@ -116,8 +116,7 @@ namespace BatGame
 			// Clears the text over 0.3 seconds, then waits for that before typing the next line.
 			dialogueText.DOText("", 0.3f);
 			yield return new WaitForSeconds(0.3f);
-			int i = lines[0];
-			dialogueText.DOText(TxtHandler.txt.Dialogue(i), 2f);
+			dialogueText.DOText(TxtHandler.txt.Dialogue(lines[0]), 2f);
 			yield return new WaitForSeconds(2);
 			// Progress is allowed only after the 2 second type-in ends, so Space cannot skip a
 			// line midway.

@@ -22,8 +22,7 @@ namespace BatGame
         public EntityInfo GetEntity(int id)
         {
             // An id with no entry returns a default struct whose prefab is null.
-            var result = entities.Find(d => d.id == id);
-            return result;
+            return entities.Find(d => d.id == id);
         }
     }
 }

@@ -188,8 +188,7 @@ namespace BatGame
             if ( Application.isPlaying )
             {
                 // The whole GameObject goes, so no old object stays on screen with its collider.
-                var ents = GetComponentsInChildren<Entity>();
-                foreach ( var entity in ents )
+                foreach ( var entity in GetComponentsInChildren<Entity>() )
                     Destroy( entity.gameObject );
 
                 entities.Clear();
@@ -211,12 +210,10 @@ namespace BatGame
                 // A missing library entry has a null prefab, which makes Instantiate fail.
                 var inst = Instantiate( info.prefab );
 
-                var pos = entity.position;
-
                 // rotation
                 inst.transform.rotation = Quaternion.AngleAxis( entity.rotation, Vector3.forward );
 
-                inst.transform.position = pos;
+                inst.transform.position = entity.position;
 
                 // A scale of exactly (0,0) is taken as unset and becomes 1; z comes from the
                 // stored scale.
@@ -418,8 +415,7 @@ namespace BatGame
             var chunkY = row / tilesPerChunk;
 
             // Row-major over the chunk grid, like the chunk index from CreateChunks.
-            var chunk = this.chunks[ chunkY * chunkCols + chunkX ];
-            return chunk;
+            return this.chunks[ chunkY * chunkCols + chunkX ];
         }
     }
 }

@@ -33,8 +33,7 @@ namespace BatGame
 
             public override string ToString()
             {
-                var str = string.Format("(x:{0}, y:{1}, width:{2}, height:{3})", x, y, width, height);
-                return str;
+                return string.Format("(x:{0}, y:{1}, width:{2}, height:{3})", x, y, width, height);
             }
         }
 
@@ -153,9 +152,7 @@ namespace BatGame
             // The row is counted from the texture's bottom, so id 0 is the bottom-left tile of the
             // sheet.
             var tileRow = (tileId - tileCol) / cols;
-            var rect = new TextureRect(tileCol * tileSize, tileRow * tileSize, tileSize, tileSize);
-
-            return rect;
+            return new TextureRect(tileCol * tileSize, tileRow * tileSize, tileSize, tileSize);
         }
 
         bool IsValidId(int tileId)

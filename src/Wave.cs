@@ -172,10 +172,9 @@ namespace BatGame
                         positions[j] = pg.particles[j].position;
                     }
 
-                    float lifespan = pg.particles[0].lifespan;
                     // Alpha follows the fade curve over the first particle's lifespan; it assumes
                     // the prefab gradient has at least two alpha keys.
-                    float alpha = Mathf.Lerp(1f, 0f, manager.fadeCurve.Evaluate(simTime / lifespan));
+                    float alpha = Mathf.Lerp(1f, 0f, manager.fadeCurve.Evaluate(simTime / pg.particles[0].lifespan));
                     Gradient gradient = lr.colorGradient;
                     GradientAlphaKey[] keys = gradient.alphaKeys;
                     keys[1].alpha = alpha;
