@@ -52,7 +52,7 @@ namespace BatGame
                 if (player.transform.FindChild("Player").localScale.x < 0)
                 {
                     scaler.x *= -1;
-                    other.gameObject.transform.transform.localScale = scaler;
+                    other.gameObject.transform.localScale = scaler;
                 }
                 StartCoroutine(PlayerUnlocked());
             }

@@ -376,16 +376,16 @@ namespace BatGame
             // repaint!
             if ( tileId > -1 )
             {
-                var data = tileset.GetTile( tileId );
-                chunk.buffer.SetPixels( texX, texY, tileset.tileSize, tileset.tileSize, data );
+                var pixels = tileset.GetTile( tileId );
+                chunk.buffer.SetPixels( texX, texY, tileset.tileSize, tileset.tileSize, pixels );
             }
             else
             {
-                var data = new Color[tileset.tileSize * tileset.tileSize];
-                for ( int i = 0; i < data.Length; ++i )
-                    data[ i ] = Color.clear;
+                var pixels = new Color[tileset.tileSize * tileset.tileSize];
+                for ( int i = 0; i < pixels.Length; ++i )
+                    pixels[ i ] = Color.clear;
 
-                chunk.buffer.SetPixels( texX, texY, tileset.tileSize, tileset.tileSize, data );
+                chunk.buffer.SetPixels( texX, texY, tileset.tileSize, tileset.tileSize, pixels );
             }
 
             chunk.buffer.Apply();
