@@ -190,16 +190,14 @@ namespace BatGame
                 // The whole GameObject goes, so no old object stays on screen with its collider.
                 foreach ( var entity in GetComponentsInChildren<Entity>() )
                     Destroy( entity.gameObject );
-
-                entities.Clear();
             }
             else
             {
                 foreach ( var entity in GetComponentsInChildren<Entity>() )
                     DestroyImmediate( entity.gameObject );
-
-                entities.Clear();
             }
+
+            entities.Clear();
         }
 
         public void AddEntities()
